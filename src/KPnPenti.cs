@@ -47,16 +47,13 @@ namespace KPnPentiBD
 
         /// <summary>
         /// Rebuilds the channel from the last Set_Appserver values and replays ProgramLogin with
-        /// the last login data. A result of 1 is treated as a failed login and raised with the
-        /// server's error text. If ProgramLogin was never called, g_data_in is null and the replay
+        /// the last login data. A result of 1 is treated as a failed login and raised with its
+        /// error text. If ProgramLogin was never called, g_data_in is null and the replay
         /// sends a null array.
         /// </summary>
         private void InicializaServer()
         {
             this.Set_Appserver(g_valueA, g_valueB);
-            // ProgramLogin returns 0 on communication or timeout failures instead of throwing, so
-            // a failed reconnect is not detected here. The retry that follows then runs on that
-            // channel.
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(this.g_Txterror);
         }
@@ -65,9 +62,10 @@ namespace KPnPentiBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Every call builds a new channel and replaces the current one without closing it.
-            // Dispose only handles the channel that was built last.
+            // Every call builds a new channel and aborts the one it replaces.
             KPnPentiBD.ServiceReference.IKPnPentiWCF com = new KactusDiscovery.ServiceWrapper<KPnPentiBD.ServiceReference.IKPnPentiWCF>(valueA, valueB).Channel;
+            if (this.com != null)
+                ((IClientChannel)this.com).Abort();
             this.com = com;
         }
 
@@ -329,13 +327,13 @@ namespace KPnPentiBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
