@@ -11,7 +11,7 @@ namespace KPnPentiBD
 	public interface IKPnPenti
 	{
 		//primero lo primero
-		void Set_Appserver(string valueA,string valueB);
+		void Set_Appserver(string address,string serviceName);
 		int ProgramLogin(object  p_data_in, out object p_data_out, out string p_txtError);
 		
 		//modelo
@@ -39,8 +39,8 @@ namespace KPnPentiBD
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_address;
+        private string g_serviceName;
 
 
         public KPnPenti() {}
@@ -53,20 +53,20 @@ namespace KPnPentiBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_address, g_serviceName);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(this.g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string address, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_address = address;
+            g_serviceName = serviceName;
             // Every call builds a new channel and aborts the one it replaces.
-            KPnPentiBD.ServiceReference.IKPnPentiWCF com = new KactusDiscovery.ServiceWrapper<KPnPentiBD.ServiceReference.IKPnPentiWCF>(valueA, valueB).Channel;
+            ServiceReference.IKPnPentiWCF channel = new ServiceWrapper<ServiceReference.IKPnPentiWCF>(address, serviceName).Channel;
             if (this.com != null)
                 ((IClientChannel)this.com).Abort();
-            this.com = com;
+            this.com = channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

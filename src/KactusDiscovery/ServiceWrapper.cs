@@ -8,16 +8,16 @@ namespace KactusDiscovery
     using System.ServiceModel.Description;
 
     /// <summary>
-    /// Builds the WCF channel to the application service: valueA is the server's address as
-    /// host:port, valueB the service's name, reached over net.tcp without security.
+    /// Builds the WCF channel to the application service: address is the server's host:port,
+    /// serviceName the service's name, reached over net.tcp without security.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string address, string serviceName)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + address + "/" + serviceName));
             KnownTypesBehavior.Apply(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
         }
