@@ -77,10 +77,9 @@ namespace KPnPentiBD
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object obj;
             try
             {
-                obj = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object obj = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // DBNull is returned for a null result, presumably so the COM caller receives a
                 // database null value rather than an empty reference.
                 if (obj == null) return System.DBNull.Value;
@@ -118,7 +117,6 @@ namespace KPnPentiBD
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
-            object obj;
             if (CommandText == null)
                 CommandText = "";
             // A COM caller may send DBNull for no parameters. It is replaced with an empty string
@@ -128,7 +126,7 @@ namespace KPnPentiBD
             object[] obj1;
             // Anything that is not already an array, including the empty string from a DBNull, is
             // sent as a single-element array.
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
                 obj1 = (object[])Params;
             else
             {
@@ -137,7 +135,7 @@ namespace KPnPentiBD
             }
             try
             {
-                obj = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref obj1, ref OwnerData);
+                object obj = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref obj1, ref OwnerData);
                 // Params is always reset to an empty string after the call. The values the service
                 // returns through obj1 are not copied back to the caller.
                 Params = "";
@@ -311,9 +309,8 @@ namespace KPnPentiBD
                 // Store the login data before the call so InicializaServer can repeat the same
                 // login after a reconnect.
                 g_data_in = p_data_in;
-                object[] obj1 = (object[])p_data_in;
                 object[] odatas; 
-                int iResult = com.ProgramLogin(obj1, out odatas, out p_txtError);
+                int iResult = com.ProgramLogin((object[])p_data_in, out odatas, out p_txtError);
 
                 p_data_out = odatas;
                 return iResult;
@@ -435,9 +432,8 @@ namespace KPnPentiBD
         {
             try
             {
-                object[] pArrPrg =(object[])pArrPrograma;
                 object[] odatas;
-                com.BuscarPathProgramaArreglo(pArrPrg, pStParams, pStTipUsua, pStCodUsua, out odatas);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out odatas);
                 pDataOUT = odatas;
             }
             catch (FaultException ex)
@@ -462,9 +458,7 @@ namespace KPnPentiBD
         {
             try
             {
-                object[] obj1 = (object[])pDataIN;
-                int iResult = com.GenerarRMT(obj1);
-                return iResult;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -488,8 +482,7 @@ namespace KPnPentiBD
         {
         try
             {
-                object[] obj1 = (object[])pDataIN;
-                com.AsignaEmpresa(obj1);
+                com.AsignaEmpresa((object[])pDataIN);
 
             }
             catch (FaultException ex)
@@ -513,10 +506,8 @@ namespace KPnPentiBD
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
             try{
-                var data = (object[])pDataIN;
-                int iResult = 0;
                 object[] odatas;
-                iResult = com.EjecutarSQL(data, out odatas, out pStError);
+                int iResult = com.EjecutarSQL((object[])pDataIN, out odatas, out pStError);
 
                 pDataOUT = odatas;
                 return iResult;
@@ -530,20 +521,16 @@ namespace KPnPentiBD
                 // The statement is sent a second time after reconnecting. If the first send ran on
                 // the server before the connection dropped, it runs twice.
                 this.InicializaServer();
-                var data = (object[])pDataIN;
-                int iResult = 0;
                 object[] odatas;
-                iResult = com.EjecutarSQL(data, out odatas, out pStError);
+                int iResult = com.EjecutarSQL((object[])pDataIN, out odatas, out pStError);
                 pDataOUT = odatas;
                 return iResult;
             }
             catch (TimeoutException ex)
             {
                 this.InicializaServer();
-                var data = (object[])pDataIN;
-                int iResult = 0;
                 object[] odatas;
-                iResult = com.EjecutarSQL(data, out odatas, out pStError);
+                int iResult = com.EjecutarSQL((object[])pDataIN, out odatas, out pStError);
                 pDataOUT = odatas;
                 return iResult;
             }
